@@ -56,7 +56,7 @@ namespace GenericUnits.CodeImporters
         /// <returns></returns>
         private static string[] GetVirtualLoc(AbstractedTreeLeaf leaf)
         {
-            AbstractedTreeElement node = leaf;
+            AbstractedTreeElement node = leaf.Parent;
             List<string> directories = new List<string>();
 
             while (node != null && !(node is AbstractedTreeDevice))
