@@ -13,6 +13,7 @@ namespace GenericUnits.Tests
             AbstractedTreeTrunk motors = device.CreateBranch("Program").CreateBranch("Motors");
             motors.AddChild(new AbstractedTreeLeaf("Motor", "SCL", "FB", true, "Motor.xml", "Motor.scl", "Motor & Co"));
             device.CreateBranch("Tags").AddChild(new AbstractedTreeLeaf("Tags", "TT", "TT", XmlFilename: "Tags.xml"));
+            device.AddChild(new AbstractedTreeLeaf("Main", "LAD", "OB", XmlFilename: "Main.xml"));
 
             AbstractedTreeDevice read = AbstractCodeHierarchy.FromCodeHierarchyString(device.ToCodeHierarchy());
 
@@ -31,6 +32,16 @@ namespace GenericUnits.Tests
             AbstractedTreeLeaf tags = Assert.IsType<AbstractedTreeLeaf>(((AbstractedTreeTrunk)read.Children[1]).Children.Single());
             Assert.Equal(new[] { "Tags", "TT", "TT", "Tags.xml" }, new[] { tags.Name, tags.Language, tags.Type, tags.XmlFilename });
             Assert.False(tags.IsSCL || tags.IsProtected);
+            Assert.Equal("Main", Assert.IsType<AbstractedTreeLeaf>(read.Children[2]).Name);
+        }
+
+        [Fact]
+        public void DeviceWithoutFoldersReadsBack()
+        {
+            AbstractedTreeDevice read = AbstractCodeHierarchy.FromCodeHierarchyString(AbstractCodeHierarchy.NewDevice("V14", "Plant", "PLC_1").ToCodeHierarchy());
+
+            Assert.Equal(new[] { "Plant", "PLC_1" }, new[] { read.Name, read.DeviceName });
+            Assert.Empty(read.Children);
         }
 
         [Theory]

@@ -26,6 +26,8 @@ namespace GenericUnits.Tests
         [InlineData("U:UDT:F;F:FB:", "", "U F")]
         [InlineData("X:FB:;Y:FB:", "X", "X Y X")]
         [InlineData("X:FB:", "X", "X")]
+        [InlineData("W:FB:;X:FB:;Y:FB:;Z:FB:", "W W X X Y", "W X Y Z W X Y W X")]
+        [InlineData("A:FB:B;b:FB:", "", "b A")]
         public void BlocksAreImportedInResolvedOrder(string Blocks, string Failing, string Expected)
         {
             GenericResolver resolver = new ContentResolver();
@@ -42,6 +44,7 @@ namespace GenericUnits.Tests
 
             ResolverPOUList list = resolver.GetResolvedPOUsList();
             List<string> order = new List<string>();
+            List<string> failures = Failing.Split(' ').ToList();
 
             foreach (ResolverPOU pou in list)
             {
@@ -52,7 +55,7 @@ namespace GenericUnits.Tests
 
                 order.Add(pou.POUName);
 
-                if (Failing.Split(' ').Contains(pou.POUName))
+                if (failures.Remove(pou.POUName))
                 {
                     list.FailedToHandle(pou);
                 }

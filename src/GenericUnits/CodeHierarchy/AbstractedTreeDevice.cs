@@ -195,6 +195,13 @@ namespace GenericUnits.CodeHierarchy
                             );
                     }
 
+                    // Or a POU at the root of the device
+                    else if (!XmlCode.Name.Equals("Tool"))
+                    {
+                        device = device ?? new AbstractedTreeDevice();
+                        device.AddChild(AbstractedTreeLeaf.FromCodeHierarchy(ref XmlCode));
+                    }
+
                 // Before the next call
 
                 AbstractedTreeElement.NextXmltag(ref XmlCode);
@@ -207,7 +214,8 @@ namespace GenericUnits.CodeHierarchy
             }
 
 
-
+            // A device without any folder is still read
+            device = device ?? new AbstractedTreeDevice();
             device.CPUType = deviceCpu;
             device.DeviceName = deviceName;
             device.Name = ProjectName;

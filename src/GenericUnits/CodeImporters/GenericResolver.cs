@@ -72,7 +72,7 @@ namespace GenericUnits.CodeImporters
             foreach (ResolverPOU pou in Collected)
             {
                 // And compare names
-                if (pou.POUName.ToLower().Equals(name))
+                if (pou.POUName.ToLower().Equals(name.ToLower()))
                 {
                     return pou;
                 }

@@ -243,7 +243,7 @@ namespace GenericUnits.CodeImporters
         public bool MoveNext()
         {
             // Not empty and still going ...
-            return (POUsImportabilityIndices.Count != 0) && (CurrentSelectionStep < MinAttemptsAmount);
+            return (POUsImportabilityIndices.Count != 0) && (CurrentSelectionStep <= MinAttemptsAmount);
         }
 
 
