@@ -40,10 +40,10 @@ namespace GenericUnits.CodeHierarchy
         /// <returns></returns>
         public AbstractedTreeTrunk CreateBranch(string Name)
         {
-            AbstractedTreeTrunk x = new AbstractedTreeTrunk(Name);
-            AddChild(x);
+            AbstractedTreeTrunk branch = new AbstractedTreeTrunk(Name);
+            AddChild(branch);
 
-            return x;
+            return branch;
         }
 
 
@@ -74,23 +74,23 @@ namespace GenericUnits.CodeHierarchy
         /// <returns></returns>
         protected string ChildrenCodeHieriarchy()
         {
-            string x = "";
-            string tmp;
+            string childrenText = "";
+            string childText;
 
             foreach (AbstractedTreeElement child in Children)
             {
-                tmp = child.ToCodeHierarchy();
+                childText = child.ToCodeHierarchy();
 
                 if (child is AbstractedTreeTrunk)
                 {
                     // Add an extra space
-                    tmp = tmp.Replace("\r\n", "\r\n ");
+                    childText = childText.Replace("\r\n", "\r\n ");
                 }
 
-                x += "\r\n " + tmp;
+                childrenText += "\r\n " + childText;
             }
 
-            return x;
+            return childrenText;
         }
 
 
@@ -102,11 +102,11 @@ namespace GenericUnits.CodeHierarchy
         /// <returns></returns>
         public override string ToCodeHierarchy()
         {
-            string x = "<Folder name=\"" + SecurityElement.Escape(Name) + "\">";
-            x += ChildrenCodeHieriarchy();
-            x += "\r\n</Folder>";
+            string folderText = "<Folder name=\"" + SecurityElement.Escape(Name) + "\">";
+            folderText += ChildrenCodeHieriarchy();
+            folderText += "\r\n</Folder>";
 
-            return x;
+            return folderText;
         }
 
 
